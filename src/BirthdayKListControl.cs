@@ -78,9 +78,9 @@ namespace ManilaBirthday
             }
             b.ItemId = cnt.itemid;
             int years;
-            // This is the coming age. Born 1980 with the birthday still ahead in 2024 gives 44;
-            // once it has passed, 45.
-            if (now.CompareTo(bday) == (-1))
+            // This is the coming age. Born 1980 with the birthday still ahead in 2024, or today,
+            // gives 44; once it has passed, 45.
+            if (now.Date.CompareTo(bday) != 1)
             {
                 years = now.Year - cnt.BirthDay.Year;
             }

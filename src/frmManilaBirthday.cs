@@ -56,7 +56,7 @@ namespace ManilaBirthday
 			// InitializeComponent first.
 			this.birthdayKListControl.Top = this.manilaHeader1.Height;
 			this.birthdayKListControl.Left = 0;
-			this.birthdayKListControl.Width = this.Width; 
+			this.birthdayKListControl.Width = this.ClientRectangle.Width;
 			this.birthdayKListControl.Height = this.ClientRectangle.Height - this.manilaHeader1.Height;
             // This holds the user's choice, so it can be restored after "from the beginning"
             // disables the option.
@@ -67,12 +67,8 @@ namespace ManilaBirthday
 			CultureInfo myCI = CultureInfo.CurrentCulture;
 			string shortDateFormat = myCI.DateTimeFormat.ShortDatePattern;
 			// Builds January 1, 1901 in the device's short date pattern, e.g. "dd.MM.yyyy" gives
-			// "01.01.1901". "yyyy" is replaced before "yy" so a four-digit year is not replaced
-			// twice.
-			shortDateFormat = shortDateFormat.Replace("dd","01");
-			shortDateFormat = shortDateFormat.Replace("MM","01");
-			shortDateFormat = shortDateFormat.Replace("yyyy","1901");
-			shortDateFormat = shortDateFormat.Replace("yy","1901");
+			// "01.01.1901" and "M/d/yyyy" gives "1/1/1901".
+			shortDateFormat = new DateTime(1901, 1, 1).ToString(shortDateFormat, myCI);
 
 			// Only contacts whose Birthday is on or after that date are loaded.
 			outlookContacts = this.outlookSession.Contacts.Items.Restrict("[Birthday] >= " + shortDateFormat);

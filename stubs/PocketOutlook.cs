@@ -53,24 +53,18 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         }
 
         /// <summary>
-        /// Keeps the contacts that meet "[Birthday] op date", op being one of = <> < <= > >= and
-        /// the date written in the current culture. A contact with no birthday has
-        /// DateTime.MinValue, so "[Birthday] >= " and any later date leaves it out.
+        /// Keeps the contacts that meet "[Birthday] >= date", the date written in the current
+        /// culture. A contact with no birthday has DateTime.MinValue, so it is left out.
         /// </summary>
         public ContactCollection Restrict(string restriction)
         {
-            Match m = Regex.Match(restriction, @"^\[Birthday\]\s*(<>|<=|>=|<|>|=)\s*(.+)$");
+            Match m = Regex.Match(restriction, @"^\[Birthday\]\s*>=\s*(.+)$");
             if (!m.Success)
             {
                 throw new ArgumentException("Unsupported restriction: " + restriction);
             }
-            string op = m.Groups[1].Value;
-            DateTime date = DateTime.Parse(m.Groups[2].Value, CultureInfo.CurrentCulture);
-            return new ContactCollection(contacts.FindAll(c =>
-            {
-                int cmp = c.Birthday.CompareTo(date);
-                return op.Contains(cmp < 0 ? "<" : cmp > 0 ? ">" : "=");
-            }));
+            DateTime date = DateTime.Parse(m.Groups[1].Value, CultureInfo.CurrentCulture);
+            return new ContactCollection(contacts.FindAll(c => c.Birthday >= date));
         }
 
         public IEnumerator GetEnumerator()

@@ -51,7 +51,9 @@ namespace ManilaBirthday
             DateTime bday = new DateTime(now.Year, cnt.BirthDay.Month, Math.Min(cnt.BirthDay.Day, DateTime.DaysInMonth(now.Year, cnt.BirthDay.Month)));
             if (showAnzahlTage)
             {
-                if (cnt.Month == DateTime.Today.Month.ToString("D2") && cnt.Day == DateTime.Today.Day.ToString("D2"))
+                // bday is already clamped, so a February 29 birthday is today on February 28 of a
+                // non-leap year.
+                if (bday == DateTime.Today)
                 {
                     b.MainText += "  (today)";
                 }
@@ -63,15 +65,16 @@ namespace ManilaBirthday
                     int diffDays;
                     // bday is at midnight and now carries the time of day. A birthday still ahead
                     // uses the plain day-of-year difference; otherwise the count runs to December
-                    // 31 and on into next year. Example: now is December 30 in a 365-day year (day
-                    // 364) and the birthday is January 2 (day 2), so 365 - 364 + 2 = 3.
+                    // 31 and on to the birthday's day of next year, clamped the same way. Example: now
+                    // is December 30 in a 365-day year (day 364) and the birthday is January 2 (day
+                    // 2), so 365 - 364 + 2 = 3.
                     if (bday.CompareTo(now) == 1)
                     {
                         diffDays = bdayDay - nowDay;
                     }
                     else
                     {
-                        diffDays = endOfyearDay - nowDay + bdayDay;
+                        diffDays = endOfyearDay - nowDay + new DateTime(now.Year + 1, bday.Month, Math.Min(cnt.BirthDay.Day, DateTime.DaysInMonth(now.Year + 1, bday.Month))).DayOfYear;
                     }
                     b.MainText += "  (in " + diffDays.ToString() + " days)";
                 }
@@ -97,6 +100,8 @@ namespace ManilaBirthday
                 // The whole photo is scaled into 60 by 60 pixels, whatever its aspect ratio.
                 g.DrawImage(bitmap, new Rectangle(0, 0, avatar.Width, avatar.Height),
                   new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
+                g.Dispose();
+                bitmap.Dispose();
 
                 b.Image = avatar;
             }

@@ -25,7 +25,7 @@ namespace ManilaBirthday
     public class BirthdayKListControl : KListControl
     {
         private int _LastItem;
-        public int Lastitem
+        public int LastItem
         {
             get
             {

@@ -20,8 +20,7 @@ namespace ManilaBirthday.Properties
             {
                 if (_resMgr == null)
                 {
-                    ResourceManager temp = new ResourceManager("ManilaBirthday.Properties.Resources", typeof(Resources).Assembly);
-                    _resMgr = temp;
+                    _resMgr = new ResourceManager("ManilaBirthday.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }

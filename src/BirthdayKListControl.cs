@@ -74,7 +74,7 @@ namespace ManilaBirthday
                     }
                     else
                     {
-                        diffDays = endOfyearDay - nowDay + new DateTime(now.Year + 1, bday.Month, Math.Min(cnt.BirthDay.Day, DateTime.DaysInMonth(now.Year + 1, bday.Month))).DayOfYear;
+                        diffDays = endOfyearDay - nowDay + cnt.BirthDay.AddYears(now.Year + 1 - cnt.BirthDay.Year).DayOfYear;
                     }
                     b.MainText += "  (in " + diffDays.ToString() + " days)";
                 }
